@@ -31,8 +31,7 @@ public class FXAnimation : MonoBehaviour
         for (int i = 0; i < frames.Length; i++)
         {
             _image.sprite = frames[i];
-            var timer = 0f;
-            while ((timer += Time.deltaTime) < _stepTimes[i])
+            for (var timer = 0f; timer < _stepTimes[i]; timer += Time.deltaTime)
                 yield return null;
         }
         _image.enabled = false;
