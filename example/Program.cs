@@ -55,7 +55,7 @@ public static class Program
         for (int i = 0; i < PadsController.PADS_COUNT; i++)
         {
             int sounding = 0;
-            for (int j = 0; j < 6; j++)
+            for (int j = 0; j < scene.Voices.GetLength(1); j++)
                 if (scene.Voices[i, j].isPlaying)
                     sounding++;
             var clip = scene.Voices[i, 0].clip;

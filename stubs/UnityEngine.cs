@@ -126,7 +126,8 @@ namespace UnityEngine
 
         internal const BindingFlags AnyInstance = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
         internal static readonly List<GameObject> Objects = new List<GameObject>();
-        internal static readonly List<Component> Components = new List<Component>();
+        static readonly List<AudioSource> Sources = new List<AudioSource>();
+        static readonly List<KeyValuePair<Component, MethodInfo>> AudioFilters = new List<KeyValuePair<Component, MethodInfo>>();
         internal static readonly List<KeyValuePair<MonoBehaviour, IEnumerator>> Coroutines = new List<KeyValuePair<MonoBehaviour, IEnumerator>>();
         internal static readonly List<Call> Invokes = new List<Call>();
         static readonly List<Component> PendingStarts = new List<Component>();
@@ -139,7 +140,8 @@ namespace UnityEngine
         public static void Restart()
         {
             Objects.Clear();
-            Components.Clear();
+            Sources.Clear();
+            AudioFilters.Clear();
             Coroutines.Clear();
             Invokes.Clear();
             PendingStarts.Clear();
@@ -151,16 +153,20 @@ namespace UnityEngine
 
         internal static void Added(Component component)
         {
-            Components.Add(component);
+            if (component is AudioSource)
+                Sources.Add((AudioSource)component);
+            var filter = component.GetType().GetMethod("OnAudioFilterRead", AnyInstance);
+            if (filter != null)
+                AudioFilters.Add(new KeyValuePair<Component, MethodInfo>(component, filter));
             Send(component, "Awake");
             PendingStarts.Add(component);
         }
 
-        static void Send(object target, string method, params object[] args)
+        static void Send(object target, string method)
         {
             var info = target.GetType().GetMethod(method, AnyInstance);
             if (info != null)
-                info.Invoke(target, args);
+                info.Invoke(target, null);
         }
 
         /// <summary>Advances one frame of deltaTime seconds: Starts, coroutines, due Invokes, then audio.</summary>
@@ -184,15 +190,10 @@ namespace UnityEngine
             long samples = (long)Math.Round(Now * rate);
             var data = new float[(samples - _samplesDelivered) * 2];
             _samplesDelivered = samples;
-            foreach (var component in Components.ToArray())
-            {
-                var source = component as AudioSource;
-                if (source != null)
-                    source.Mix(data, rate, deltaTime);
-            }
-            foreach (var component in Components.ToArray())
-                if (component is MonoBehaviour)
-                    Send(component, "OnAudioFilterRead", data, 2);
+            foreach (var source in Sources)
+                source.Mix(data, rate, deltaTime);
+            foreach (var filter in AudioFilters)
+                filter.Value.Invoke(filter.Key, new object[] { data, 2 });
         }
     }
 
