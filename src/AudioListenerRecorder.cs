@@ -27,6 +27,7 @@ public class AudioListenerRecorder : MonoBehaviour
     private int rescaleFactor = 0x7FFF;
     private byte[] byteArr = new byte[2];
     private int _recordTime;
+    private readonly object fileLock = new object();
 
     private void Start()
     {
@@ -60,9 +61,8 @@ public class AudioListenerRecorder : MonoBehaviour
 
     public void StartRecording()
     {
-        // The hh format is a 12-hour clock, so morning and evening takes differ only by their
-        // other fields.
-        filename = "Record" + DateTime.Now.ToString("_MM-dd-yy_hh-mm-ss") + ".wav";
+        // HH is the 24-hour clock, so a morning and an evening take of one day never share a name.
+        filename = "Record" + DateTime.Now.ToString("_MM-dd-yy_HH-mm-ss") + ".wav";
         filepath = Application.persistentDataPath + "/";
         // Each later check overrides the earlier ones, so /sdcard/ wins when present; otherwise
         // persistentDataPath is kept.
@@ -99,8 +99,11 @@ public class AudioListenerRecorder : MonoBehaviour
     {
         if (recOutput)
         {
-            // Cleared before the header is written so OnAudioFilterRead stops appending samples.
-            recOutput = false;
+            // Cleared under the lock, which waits for a block that OnAudioFilterRead is writing, so
+            // no sample lands in the header or in a closed stream.
+            lock (fileLock)
+                recOutput = false;
+            CancelInvoke("UpdateRecordTime");
 
             WriteHeader();
             SaveRecord();
@@ -160,10 +163,11 @@ public class AudioListenerRecorder : MonoBehaviour
 
     private void OnAudioFilterRead(float[] data, int channels)
     {
-        if (recOutput)
-        {
-            ConvertAndWrite(data);
-        }
+        lock (fileLock)
+            if (recOutput)
+            {
+                ConvertAndWrite(data);
+            }
     }
 
     private void ConvertAndWrite(float[] dataSource)

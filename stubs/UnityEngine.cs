@@ -112,6 +112,11 @@ namespace UnityEngine
         {
             EngineHost.Invokes.Add(new EngineHost.Call { Target = this, Method = methodName, Due = EngineHost.Now + time });
         }
+
+        public void CancelInvoke(string methodName)
+        {
+            EngineHost.Invokes.RemoveAll(c => c.Target == this && c.Method == methodName);
+        }
     }
 
     /// <summary>What the engine does around the scripts: a fresh run, and one frame at a time.</summary>

@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
+using System.Threading;
 using GoogleMobileAds.Api;
 using UnityEngine;
 using UnityEngine.UI;
@@ -202,6 +204,31 @@ public class JobTests : IDisposable
         Assert.Equal(1f, _scene.PathText.color.a);
         Scene.Wait(1.2);
         Assert.False(_scene.PathImage.enabled || _scene.PathText.enabled);
+    }
+
+    [Fact]
+    public void StoppingWhileTheAudioThreadWritesABlockLeavesAWholeFile()
+    {
+        var filterRead = typeof(AudioListenerRecorder).GetMethod("OnAudioFilterRead", BindingFlags.Instance | BindingFlags.NonPublic);
+        var calling = new ManualResetEventSlim();
+        Exception thrown = null;
+        Scene.Tap(_scene.RecordButton);
+        // The engine calls the filter on its audio thread; a long block keeps it inside the write.
+        var audioThread = new Thread(() =>
+        {
+            calling.Set();
+            try { filterRead.Invoke(_scene.Recorder, new object[] { new float[1 << 22], 2 }); }
+            catch (Exception e) { thrown = e; }
+        });
+        audioThread.Start();
+        calling.Wait();
+        Thread.Sleep(20);
+        Scene.Tap(_scene.RecordButton);
+        audioThread.Join();
+        Assert.Null(thrown);
+        var bytes = File.ReadAllBytes(Recording());
+        Assert.Equal(bytes.Length - 8, BitConverter.ToInt32(bytes, 4));
+        Assert.Equal(bytes.Length - 44, BitConverter.ToInt32(bytes, 40));
     }
 
     [Fact]
