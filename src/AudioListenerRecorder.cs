@@ -87,11 +87,10 @@ public class AudioListenerRecorder : MonoBehaviour
     private void StartWriting(string name)
     {
         fileStream = new FileStream(name, FileMode.Create);
-        var emptyByte = (byte)0;
 
         for (int i = 0; i < headerSize; i++) //preparing the header
         {
-            fileStream.WriteByte(emptyByte);
+            fileStream.WriteByte(0);
         }
     }
 
@@ -127,12 +126,11 @@ public class AudioListenerRecorder : MonoBehaviour
             if (!PlayerPrefs.HasKey("SavedSampleName_" + i.ToString()))
             {
                 PlayerPrefs.SetInt("SavedSampleNum", PlayerPrefs.GetInt("SavedSampleNum") + 1);
-                string name = filename;
                 string path = Path.Combine(filepath, filename);
                 Debug.Log(path + ": ");
                 _pathText.text = "Save path:\n" + filepath;
                 StartCoroutine(ShowFilepath(3f));
-                PlayerPrefs.SetString("SavedSampleName_" + i.ToString(), name);
+                PlayerPrefs.SetString("SavedSampleName_" + i.ToString(), filename);
                 PlayerPrefs.SetString("SavedSamplePath_" + i.ToString(), path);
                 break;
             }
@@ -142,9 +140,8 @@ public class AudioListenerRecorder : MonoBehaviour
     IEnumerator ShowFilepath(float showTime)
     {
         var timer = 0f;
-        var bk = ShowPathImage;
-        bk.enabled = _pathText.enabled = true;
-        bk.color = new Color32(0, 0, 0, 128);
+        ShowPathImage.enabled = _pathText.enabled = true;
+        ShowPathImage.color = new Color32(0, 0, 0, 128);
         _pathText.color = new Color32(255, 255, 255, 255);
         // Holds fully visible for showTime seconds before fading.
         while ((timer += Time.deltaTime) < showTime)
@@ -157,8 +154,7 @@ public class AudioListenerRecorder : MonoBehaviour
             ShowPathImage.color = new Color(ShowPathImage.color.r, ShowPathImage.color.g, ShowPathImage.color.b, ShowPathImage.color.a - Time.deltaTime / 2);
             _pathText.color = new Color(_pathText.color.r, _pathText.color.g, _pathText.color.b, _pathText.color.a - Time.deltaTime);
         }
-        var bv = ShowPathImage;
-        bv.enabled = _pathText.enabled = false;
+        ShowPathImage.enabled = _pathText.enabled = false;
     }
 
     private void OnAudioFilterRead(float[] data, int channels)
@@ -181,7 +177,6 @@ public class AudioListenerRecorder : MonoBehaviour
             // Clamping to ±0.95 keeps the value inside short range; 0.95 × 32767 truncates to
             // 31128.
             intData[i] = (short)(Mathf.Clamp(dataSource[i], -0.95f, 0.95f) * rescaleFactor);
-            byteArr = new byte[2];
             byteArr = BitConverter.GetBytes(intData[i]);
             byteArr.CopyTo(bytesData, i * 2);
         }
@@ -227,11 +222,11 @@ public class AudioListenerRecorder : MonoBehaviour
         byte[] byteRate = BitConverter.GetBytes(AudioSettings.outputSampleRate * 4);
         fileStream.Write(byteRate, 0, 4);
 
-        UInt16 blockAlign = (ushort)(4);
+        UInt16 blockAlign = 4;
         byte[] block = BitConverter.GetBytes(blockAlign);
         fileStream.Write(block, 0, 2);
 
-        UInt16 bitsPerSample = (ushort)(16);
+        UInt16 bitsPerSample = 16;
         byte[] bPS = BitConverter.GetBytes(bitsPerSample);
         fileStream.Write(bPS, 0, 2);
 
